@@ -224,6 +224,30 @@ namespace Updater.My
             }
         }
     }
+
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    [GeneratedCode("MyTemplate", "11.0.0.0")]
+    internal sealed class MyComputer : Microsoft.VisualBasic.Devices.Computer
+    {
+    }
+
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    [GeneratedCode("MyTemplate", "11.0.0.0")]
+    internal sealed class MyApplication : WindowsFormsApplicationBase
+    {
+        [STAThread]
+        [DebuggerHidden]
+        internal static void Main(string[] args)
+        {
+            MyProject.Application.Run(args);
+        }
+
+        [DebuggerStepThrough]
+        protected override void OnCreateMainForm()
+        {
+            MainForm = MyProject.Forms.Updater;
+        }
+    }
 }
 
 namespace Updater
@@ -301,7 +325,7 @@ namespace Updater
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 downloadpath = global::System.Windows.Forms.Application.StartupPath + @"\GSaveLight.exe";
                 Thread.Sleep(1000);
-                downloadUrl = "https://downloads.example/update/GSaveLight.exe";
+                downloadUrl = Environment.GetEnvironmentVariable("UPDATE_URL") ?? "https://downloads.example/update/GSaveLight.exe";
                 savePath = downloadpath;
                 try
                 {
