@@ -323,7 +323,7 @@ namespace Updater
                 Thread.Sleep(1000);
                 btnDownload.Enabled = false;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                downloadpath = global::System.Windows.Forms.Application.StartupPath + @"\GSaveLight.exe";
+                downloadpath = global::System.IO.Path.Combine(global::System.Windows.Forms.Application.StartupPath, "GSaveLight.exe");
                 Thread.Sleep(1000);
                 downloadUrl = Environment.GetEnvironmentVariable("UPDATE_URL") ?? "https://downloads.example/update/GSaveLight.exe";
                 savePath = downloadpath;
