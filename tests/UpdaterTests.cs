@@ -57,12 +57,13 @@ namespace Updater.Tests
         }
 
         [Fact]
-        public void UpdateDuringTheDownloadShowsWebClientsError()
+        public void UpdateIsNotTakenDuringTheDownload()
         {
             answer.Reset();
             Start();
             Click("Update");
-            Click("OK");
+            Thread.Sleep(3000);
+            Assert.Equal("", Tool("xdotool", "search --onlyvisible --name ^OK$"));
             answer.Set();
             AssertStartedAndExited();
         }

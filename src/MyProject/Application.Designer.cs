@@ -335,8 +335,8 @@ namespace Updater
                 catch (Exception ex)
                 {
                     global::System.Windows.Forms.MessageBox.Show("Error: " + ex.Message);
+                    btnDownload.Enabled = true;
                 }
-                btnDownload.Enabled = true;
             }
             catch (Exception)
             {
@@ -362,6 +362,7 @@ namespace Updater
             else
             {
                 btnDownload.Text = "Run";
+                btnDownload.Enabled = true;
                 checkIfDone = true;
                 global::System.Diagnostics.Process.Start(downloadpath);
                 Thread.Sleep(1000);
@@ -382,6 +383,11 @@ namespace Updater
             {
                 if (disposing && components is not null)
                     components.Dispose();
+                if (disposing && WebClient is not null)
+                {
+                    WebClient.Dispose();
+                    WebClient = null;
+                }
             }
             finally
             {
