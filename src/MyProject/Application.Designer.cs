@@ -282,19 +282,17 @@ namespace Updater
             {
                 var wcProgressHandler = new DownloadProgressChangedEventHandler(WebClient_DownloadProgressChanged);
                 var wcDoneHandler = new AsyncCompletedEventHandler(WebClient_DownloadFileCompleted);
-                var wc = _WebClient;
-                if (wc != null)
+                if (_WebClient != null)
                 {
-                    wc.DownloadProgressChanged -= wcProgressHandler;
-                    wc.DownloadFileCompleted -= wcDoneHandler;
+                    _WebClient.DownloadProgressChanged -= wcProgressHandler;
+                    _WebClient.DownloadFileCompleted -= wcDoneHandler;
                 }
 
                 _WebClient = value;
-                wc = _WebClient;
-                if (wc != null)
+                if (_WebClient != null)
                 {
-                    wc.DownloadProgressChanged += wcProgressHandler;
-                    wc.DownloadFileCompleted += wcDoneHandler;
+                    _WebClient.DownloadProgressChanged += wcProgressHandler;
+                    _WebClient.DownloadFileCompleted += wcDoneHandler;
                 }
             }
         }
@@ -486,13 +484,11 @@ namespace Updater
             set
             {
                 var evHandler = new EventHandler(btnDownload_Click);
-                var bd = _btnDownload;
-                if (bd != null)
-                    bd.Click -= evHandler;
+                if (_btnDownload != null)
+                    _btnDownload.Click -= evHandler;
                 _btnDownload = value;
-                bd = _btnDownload;
-                if (bd != null)
-                    bd.Click += evHandler;
+                if (_btnDownload != null)
+                    _btnDownload.Click += evHandler;
             }
         }
     }
